@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace Speedskating.SSRCApi
+{
+    /// <summary>
+     /// Generic get request
+     /// </summary>
+    public class GetRequest
+    {
+        /// <summary>
+        /// SSRC api call base url
+        /// </summary>
+        private const string baseUrl = "http://speedskatingresults.com/api/xml/";
+
+
+
+
+        #region Properties
+
+        /// <summary>
+        /// Api call
+        /// </summary>
+        public string ApiCall { get; private set; }
+
+        /// <summary>
+        /// Parameters of api call
+        /// </summary>
+        public string Parameters { get; set; }
+
+        /// <summary>
+        /// Web request
+        /// </summary>
+        private WebRequest Request { get; set; }
+
+        /// <summary>
+        /// Size of buffer used for read
+        /// </summary>
+        private int BufferSize { get; set; }
+
+        /// <summary>
+        /// Buffer used for read
+        /// </summary>
+        private byte[] BufferRead { get; set; }
+
+        /// <summary>
+        /// Web response
+        /// </summary>
+        private WebResponse Response { get; set; }
+
+        /// <summary>
+        /// Response stream
+        /// </summary>
+        private Stream ResponseStream { get; set; }
+
+        /// <summary>
+        /// Request data
+        /// </summary>
+        private StringBuilder RequestData { get; set; }
+        #endregion Properties
+
+
+
+
+        /// <summary>
+        /// The read buffer is allocated once here from bufferSize; a zero or negative size makes
+        /// every read useless or throws.
+        /// </summary>
+        public GetRequest(string apiCall, string parameters = "", int bufferSize = 2000)
+        {
+            this.ApiCall = apiCall;
+            this.Parameters = parameters;
+            this.BufferSize = bufferSize;
+            this.BufferRead = new byte[BufferSize];
+            // Data accumulates across reads and is never cleared, so a second Execute on the same
+            // object appends to the first reply.
+            this.RequestData = new StringBuilder(String.Empty);
+        }
+
+        /// <summary>
+        /// Execute a get request
+        /// </summary>
+        public virtual void Execute()
+        {
+            // Create uri
+            Uri uri = new Uri(baseUrl + ApiCall + (!Parameters.Equals("") ? "?" + Parameters : ""));
+
+            // Create web request
+            Request = WebRequest.Create(uri);
+
+            // Begin get response
+            Request.BeginGetResponse(new AsyncCallback(WebResponseCallback), this);
+        }
+
+        /// <summary>
+        /// Runs on a thread-pool thread. A WebException is swallowed, so on a failed request the
+        /// completed event is never raised.
+        /// </summary>
+        private static void WebResponseCallback(IAsyncResult ar)
+        {
+            // Get GetRequest
+            GetRequest getRequest = (GetRequest)ar.AsyncState;
+
+            try
+            {
+                // End get response
+                getRequest.Response = getRequest.Request.EndGetResponse(ar);
+                // Each chunk is decoded separately, so a multi-byte UTF-8 character split across
+                // two reads can decode wrongly.
+                getRequest.ResponseStream = getRequest.Response.GetResponseStream();
+                getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
+            }
+            catch (WebException)
+            {
+            }
+        }
+
+        private static void ReadCallback(IAsyncResult ar)
+        {
+            // Get GetRequest
+            GetRequest getRequest = (GetRequest)ar.AsyncState;
+
+            // Get bytes read
+            int bytesRead = getRequest.ResponseStream.EndRead(ar);
+            // Buffer not empty
+            if (bytesRead > 0)
+            {
+                // Append to data
+                getRequest.RequestData.Append(System.Text.Encoding.UTF8.GetString(getRequest.BufferRead, 0, bytesRead));
+                // Continue reading
+                getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
+            }
+            else
+            {
+                // End read
+                if (getRequest.RequestData.Length > 0)
+                {
+                    // An empty reply raises no event, so subscribers cannot tell empty from
+                    // failed.
+                    getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs(getRequest.RequestData.ToString()));
+                }
+
+                // Streams are closed only once the end is reached; an exception in EndRead leaves
+                // them open.
+                getRequest.ResponseStream.Close();
+                getRequest.Response.Close();
+            }
+        }
+
+        #region Events
+
+        // Delegate and event declaration
+        public delegate void GetRequestCompletedHandler(GetRequestCompletedArgs args);
+        /// <summary>
+        /// Get request has completed
+        /// </summary>
+        public event GetRequestCompletedHandler GetRequestCompleted;
+
+        /// <summary>
+        /// Get request has completed
+        /// </summary>
+        /// <param name="args"></param>
+        protected virtual void OnGetRequestCompleted(GetRequestCompletedArgs args)
+        {
+            // Invoke get request completed event handler
+            if (GetRequestCompleted != null)
+            {
+                // Raised on the background thread that finished reading, not the thread that
+                // called Execute.
+                GetRequestCompleted(args);
+            }
+        }
+
+        #endregion Events
+    }
+}
