@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using Distance = Speedskating.Data.Speedskating.Distance;
 
 namespace Speedskating.Data
 {

@@ -98,12 +98,12 @@ namespace Speedskating.Reports.XLS
             WriteCell(row, Columns["AgeClass"], p.AgeClass);
             WriteCell(row, Columns["DoB"], p.DateOfBirth);
             // All six distances are written; unraced ones map to hidden position-0 columns.
-            WriteCell(row, Columns["500m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter500).Time));
-            WriteCell(row, Columns["1000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter1000).Time));
-            WriteCell(row, Columns["1500m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter1500).Time));
-            WriteCell(row, Columns["3000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter3000).Time));
-            WriteCell(row, Columns["5000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter5000).Time));
-            WriteCell(row, Columns["10000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.Meter10000).Time));
+            WriteCell(row, Columns["500m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m500).Time));
+            WriteCell(row, Columns["1000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m1000).Time));
+            WriteCell(row, Columns["1500m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m1500).Time));
+            WriteCell(row, Columns["3000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m3000).Time));
+            WriteCell(row, Columns["5000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m5000).Time));
+            WriteCell(row, Columns["10000m"], Reports.Times.FormatXLSTime(p.SeedTime(Data.Speedskating.Distance.m10000).Time));
 
             return 1;
         }
