@@ -11,7 +11,7 @@ namespace Speedskating.SSRCApi
     public class GetRequest
     {
         /// <summary>
-        /// SSRC api call base url
+        /// SSRC api call base url, used when the environment variable SSRC_API_URL is not set
         /// </summary>
         private const string baseUrl = "http://speedskatingresults.com/api/xml/";
 
@@ -59,6 +59,12 @@ namespace Speedskating.SSRCApi
         /// Request data
         /// </summary>
         private StringBuilder RequestData { get; set; }
+
+        /// <summary>
+        /// UTF-8 decoder kept across reads, so a character split between two reads is decoded
+        /// whole
+        /// </summary>
+        private Decoder ReplyDecoder { get; set; }
         #endregion Properties
 
 
@@ -77,6 +83,7 @@ namespace Speedskating.SSRCApi
             // Data accumulates across reads and is never cleared, so a second Execute on the same
             // object appends to the first reply.
             this.RequestData = new StringBuilder(String.Empty);
+            this.ReplyDecoder = Encoding.UTF8.GetDecoder();
         }
 
         /// <summary>
@@ -85,7 +92,7 @@ namespace Speedskating.SSRCApi
         public virtual void Execute()
         {
             // Create uri
-            Uri uri = new Uri(baseUrl + ApiCall + (!Parameters.Equals("") ? "?" + Parameters : ""));
+            Uri uri = new Uri((Environment.GetEnvironmentVariable("SSRC_API_URL") ?? baseUrl) + ApiCall + (!Parameters.Equals("") ? "?" + Parameters : ""));
 
             // Create web request
             Request = WebRequest.Create(uri);
@@ -107,8 +114,6 @@ namespace Speedskating.SSRCApi
             {
                 // End get response
                 getRequest.Response = getRequest.Request.EndGetResponse(ar);
-                // Each chunk is decoded separately, so a multi-byte UTF-8 character split across
-                // two reads can decode wrongly.
                 getRequest.ResponseStream = getRequest.Response.GetResponseStream();
                 getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
             }
@@ -128,7 +133,9 @@ namespace Speedskating.SSRCApi
             if (bytesRead > 0)
             {
                 // Append to data
-                getRequest.RequestData.Append(System.Text.Encoding.UTF8.GetString(getRequest.BufferRead, 0, bytesRead));
+                char[] chars = new char[getRequest.ReplyDecoder.GetCharCount(getRequest.BufferRead, 0, bytesRead)];
+                getRequest.ReplyDecoder.GetChars(getRequest.BufferRead, 0, bytesRead, chars, 0);
+                getRequest.RequestData.Append(chars);
                 // Continue reading
                 getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
             }
