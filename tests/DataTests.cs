@@ -122,6 +122,30 @@ namespace Speedskating.Tests
         }
 
         [Fact]
+        public void AgeClassesUseCompetitionDateOnLoad()
+        {
+            // Born 1995-03-01: season age 15 on 2011-02-05, so LB1, whatever today's season.
+            SkaterList skaters = new SkaterList(new AgeClass(), CompetitionDate);
+            XElement register = Register().ToXML();
+            skaters.FromXML(register);
+            skaters.FromXML(register);
+            Assert.Equal("LB1", skaters[10].AgeClass);
+
+            Competition c = new Competition(skaters);
+            c.StartDate = CompetitionDate;
+            c.Ladies.Add(skaters[10]);
+            Participant guest = c.CreateNewParticipant(false);
+            guest.DateOfBirth = new DateTime(1996, 1, 1);
+            c.Ladies.Add(guest);
+            Assert.Equal("LB1", c.Ladies[10].AgeClass);
+            guest.DateOfBirth = new DateTime(1995, 3, 1);
+            Assert.Equal("LB1", guest.AgeClass);
+
+            Competition d = new Competition(skaters, c.ToXML());
+            Assert.Equal(new[] { "LB1", "LB1" }, d.Ladies.Select(p => p.AgeClass));
+        }
+
+        [Fact]
         public void BestTimesResolveTrackIds()
         {
             TrackList tracks = new TrackList();

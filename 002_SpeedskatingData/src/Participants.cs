@@ -48,8 +48,8 @@ namespace Speedskating.Data
         {
             foreach (Participant participant in this.participants)
             {
-                // Uses the competition date, unlike the single-entrant recalculations in Add and
-                // participant_PropertyChanged, which omit it.
+                // Uses the competition date, as do the single-entrant recalculations in Add,
+                // participant_PropertyChanged and FromXML.
                 participant.AgeClass = this.ageClass.ClassString(participant.DateOfBirth, participant.Male != 0, this.competitionDate);
             }
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
@@ -177,7 +177,7 @@ namespace Speedskating.Data
                 this.AssignRaceNumber(p);
             }
             // Only blank classes are computed here, so a class already set on p is kept.
-            if (p.AgeClass.Equals("")) p.AgeClass = this.AgeClass.ClassString(p.DateOfBirth, p.Male != 0);
+            if (p.AgeClass.Equals("")) p.AgeClass = this.AgeClass.ClassString(p.DateOfBirth, p.Male != 0, this.competitionDate);
             p.PropertyChanged += this.participant_PropertyChanged;
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, p));
         }
@@ -221,7 +221,7 @@ namespace Speedskating.Data
             if (e.PropertyName.Equals("DateOfBirth"))
             {
                 Participant p = (Participant)sender;
-                p.AgeClass = this.AgeClass.ClassString(p.DateOfBirth, p.Male != 0);
+                p.AgeClass = this.AgeClass.ClassString(p.DateOfBirth, p.Male != 0, this.competitionDate);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Speedskating.Data
                         Participant p1 = new Participant(e, skaters, competition);
                         // The class is always recomputed on load, so Add will not keep a stored
                         // one.
-                        p1.AgeClass = this.AgeClass.ClassString(p1.DateOfBirth, p1.Male == 1);
+                        p1.AgeClass = this.AgeClass.ClassString(p1.DateOfBirth, p1.Male == 1, this.competitionDate);
                         this.Add(p1);
                     }
                     catch (KeyNotFoundException) { continue; }

@@ -48,9 +48,9 @@ namespace Speedskating.Data
 
         public void Add(uint id, string familyName, string givenName, string suffix, string country, byte male, DateTime? dateOfBirth, bool notify = true)
         {
-            // Class computed without the competition date, unlike AgeClassRefresh and FromXML.
+            // Class computed for the competition date, as in AgeClassRefresh and FromXML.
             SkaterListEntry skater = new SkaterListEntry(id, familyName, givenName, suffix, country, male, dateOfBirth,
-                this.AgeClass.ClassString(dateOfBirth, male != 0));
+                this.AgeClass.ClassString(dateOfBirth, male != 0, this.CompetitionDate));
             this.Add(skater, notify);
         }
 
@@ -73,7 +73,7 @@ namespace Speedskating.Data
             skater.Country = country;
             skater.Male = male;
             skater.DateOfBirth = dateOfBirth;
-            skater.AgeClass = this.AgeClass.ClassString(dateOfBirth, male != 0);
+            skater.AgeClass = this.AgeClass.ClassString(dateOfBirth, male != 0, this.CompetitionDate);
             if (notify) this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, skater, skater));
         }
 
