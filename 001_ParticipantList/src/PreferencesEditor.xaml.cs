@@ -55,6 +55,14 @@ namespace ParticipantList
             }
         }
 
+        private void PrintImageLeft_Click(object sender, RoutedEventArgs e) {
+            Preferences.PrintImageLeft = ReportImageSelect(Preferences.PrintImageLeft);
+        }
+
+        private void PrintImageRight_Click(object sender, RoutedEventArgs e) {
+            Preferences.PrintImageRight = ReportImageSelect(Preferences.PrintImageRight);
+        }
+
         private void OKButton_Click(object sender, RoutedEventArgs e) {
             this.Close();
         }
