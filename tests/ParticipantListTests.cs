@@ -86,5 +86,20 @@ namespace Speedskating.Tests
                 Assert.True(snapshot.CompetitionModified(c));
             }
         }
+
+        [Fact]
+        public void StartupUriFindsMainWindowResource()
+        {
+            // App.xaml's StartupUri "MainWindow.xaml" resolves against the application's root.
+            System.Reflection.Assembly assembly = typeof(ListCache).Assembly;
+            List<string> names = new List<string>();
+            using (Stream stream = assembly.GetManifestResourceStream("ParticipantList.g.resources"))
+            using (System.Resources.ResourceReader reader = new System.Resources.ResourceReader(stream))
+            {
+                foreach (System.Collections.DictionaryEntry entry in reader)
+                    names.Add((string)entry.Key);
+            }
+            Assert.Contains("mainwindow.baml", names);
+        }
     }
 }
