@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Resources;
 using ParticipantList;
 using Speedskating.Data;
 using Xunit;
@@ -91,12 +94,12 @@ namespace Speedskating.Tests
         public void StartupUriFindsMainWindowResource()
         {
             // App.xaml's StartupUri "MainWindow.xaml" resolves against the application's root.
-            System.Reflection.Assembly assembly = typeof(ListCache).Assembly;
+            Assembly assembly = typeof(ListCache).Assembly;
             List<string> names = new List<string>();
             using (Stream stream = assembly.GetManifestResourceStream("ParticipantList.g.resources"))
-            using (System.Resources.ResourceReader reader = new System.Resources.ResourceReader(stream))
+            using (ResourceReader reader = new ResourceReader(stream))
             {
-                foreach (System.Collections.DictionaryEntry entry in reader)
+                foreach (DictionaryEntry entry in reader)
                     names.Add((string)entry.Key);
             }
             Assert.Contains("mainwindow.baml", names);

@@ -461,18 +461,19 @@ namespace Infragistics.Windows.DataPresenter
         internal override string Path { get { return BindingPath ?? Name; } }
     }
 
+    /// <summary>
+    /// Sorts by one field; grouping (isGroupBy) is not shown by this stand-in.
+    /// </summary>
     public class FieldSortDescription
     {
         public FieldSortDescription(string fieldName, ListSortDirection direction, bool isGroupBy)
         {
             FieldName = fieldName;
             Direction = direction;
-            IsGroupBy = isGroupBy;
         }
 
         public string FieldName { get; private set; }
         public ListSortDirection Direction { get; private set; }
-        public bool IsGroupBy { get; private set; }
     }
 
     public class FieldSortDescriptionCollection : ObservableCollection<FieldSortDescription> { }
