@@ -36,6 +36,11 @@ namespace Speedskating.Tests
 
             c.Ladies.Add(skaters[10]);
             c.Ladies[10].Country = "BEL";
+            // A suffix cleared to null in an editor can be set again, in the entry and the register.
+            c.Ladies[10].Suffix = null;
+            c.Ladies[10].Suffix = "B";
+            skaters.Add(12, "Dekker", "Kim", null, "NED", 0, null);
+            skaters.Update(12, "Dekker", "Kim", "2", "NED", 0, null);
             c.Men.Add(skaters[11]);
             Participant guest = c.CreateNewParticipant(true);
             guest.FamilyName = "Guest";
@@ -60,6 +65,8 @@ namespace Speedskating.Tests
 
             Participant anna = d.Ladies[10];
             Assert.Equal("BEL", anna.Country);
+            Assert.Equal("B", anna.Suffix);
+            Assert.Equal("2", skaters[12].Suffix);
             Assert.Equal("Smit", anna.FamilyName);
             Assert.Equal(1, anna.RaceNumber);
             Assert.Equal("NED", skaters[10].Country);

@@ -50,14 +50,21 @@ namespace Speedskating.Tests
             this.fixture = fixture;
         }
 
-        private static XElement Reply(GetRequest request)
+        private static GetRequestCompletedArgs Completed(GetRequest request)
         {
-            string data = null;
+            GetRequestCompletedArgs completed = null;
             ManualResetEventSlim done = new ManualResetEventSlim();
-            request.GetRequestCompleted += args => { data = args.Data; done.Set(); };
+            GetRequest.GetRequestCompletedHandler handler = args => { completed = args; done.Set(); };
+            request.GetRequestCompleted += handler;
             request.Execute();
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no reply from the stand-in");
-            return XElement.Parse(data);
+            request.GetRequestCompleted -= handler;
+            return completed;
+        }
+
+        private static XElement Reply(GetRequest request)
+        {
+            return XElement.Parse(Completed(request).Data);
         }
 
         [Fact]
@@ -95,7 +102,51 @@ namespace Speedskating.Tests
             Assert.Equal(7, skaters.Count());
             Assert.Equal("Hoekstra-Bos", skaters[4].FamilyName);
             Assert.Equal(7u, skaters.LastID);
-            Assert.Empty(Reply(new SkaterListRequest(skaters.LastUpdated, skaters.LastID)).Elements("skater"));
+            SkaterListRequest again = new SkaterListRequest(skaters.LastUpdated, skaters.LastID);
+            Assert.Empty(Reply(again).Elements("skater"));
+            // A second Execute of the same request gets a reply of its own.
+            Assert.Empty(Reply(again).Elements("skater"));
+        }
+
+        [Fact]
+        public void FailedRequestsComplete()
+        {
+            // An error status from the server completes the request with that error.
+            GetRequestCompletedArgs notFound = Completed(new GetRequest("unknown.php"));
+            Assert.IsType<WebException>(notFound.Error);
+            Assert.Equal("", notFound.Data);
+
+            // A connection that drops in the middle of the reply completes it with the error too.
+            TcpListener dropping = new TcpListener(IPAddress.Loopback, 0);
+            dropping.Start();
+            Thread server = new Thread(() =>
+            {
+                using (TcpClient client = dropping.AcceptTcpClient())
+                {
+                    NetworkStream stream = client.GetStream();
+                    StreamReader reader = new StreamReader(stream);
+                    while (reader.ReadLine() != "") { }
+                    byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\n\r\n9\r\n<skaters>\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Flush();
+                    Thread.Sleep(200);
+                }
+            });
+            server.Start();
+            string saved = Environment.GetEnvironmentVariable("SSRC_API_URL");
+            Environment.SetEnvironmentVariable("SSRC_API_URL", "http://127.0.0.1:" + ((IPEndPoint)dropping.LocalEndpoint).Port + "/");
+            try
+            {
+                GetRequestCompletedArgs dropped = Completed(new GetRequest("skater_list.php", "", 4));
+                Assert.NotNull(dropped.Error);
+                Assert.Equal("", dropped.Data);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SSRC_API_URL", saved);
+                server.Join();
+                dropping.Stop();
+            }
         }
 
         [Fact]

@@ -259,7 +259,7 @@ namespace ParticipantList
             FilterTool s = (FilterTool)sender;
             string input = (string)value;
 
-            if (input.Trim().Equals(""))
+            if (input == null || input.Trim().Equals(""))
             {
         	    return DependencyProperty.UnsetValue;
             }

@@ -357,11 +357,15 @@ namespace ParticipantList
 
         private void UpdateTracks_GetRequestCompleted(GetRequestCompletedArgs args)
         {
-            XElement rt = XElement.Load(new StringReader(args.Data));
-            // Completion handlers may run off the UI thread, so the list is filled in on the
-            // window's dispatcher at Background priority. The request field is cleared at once,
-            // before the list is actually updated.
-            Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Tracks.FromXML), rt);
+            // A failed request leaves the list as it is.
+            if (args.Error == null)
+            {
+                XElement rt = XElement.Load(new StringReader(args.Data));
+                // Completion handlers may run off the UI thread, so the list is filled in on the
+                // window's dispatcher at Background priority. The request field is cleared at once,
+                // before the list is actually updated.
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Tracks.FromXML), rt);
+            }
             UpdateTracksRequest = null;
         }
 
@@ -380,8 +384,11 @@ namespace ParticipantList
 
         private void UpdateCountries_GetRequestCompleted(GetRequestCompletedArgs args)
         {
-            XElement rt = XElement.Load(new StringReader(args.Data));
-            Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Countries.FromXML), rt);
+            if (args.Error == null)
+            {
+                XElement rt = XElement.Load(new StringReader(args.Data));
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Countries.FromXML), rt);
+            }
             UpdateCountriesRequest = null;
         }
 
@@ -402,13 +409,15 @@ namespace ParticipantList
         private void UpdateSkaters_GetRequestCompleted(GetRequestCompletedArgs args)
         {
             SkaterStatus = null;
-            XElement rt = XElement.Load(new StringReader(args.Data));
-            // IsSkaterListLoaded becomes true when the reply arrives, which can be before
-            // Skaters.FromXML has run on the dispatcher.
-            Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Skaters.FromXML), rt);
+            if (args.Error == null)
+            {
+                XElement rt = XElement.Load(new StringReader(args.Data));
+                // IsSkaterListLoaded becomes true when the reply arrives, which can be before
+                // Skaters.FromXML has run on the dispatcher.
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Skaters.FromXML), rt);
+                IsSkaterListLoaded = true;
+            }
             UpdateSkatersRequest = null;
-
-            IsSkaterListLoaded = true;
         }
 
         private SkaterListRequest UpdateSkatersRequest;
@@ -454,11 +463,21 @@ namespace ParticipantList
         /// </summary>
         private void SeedTimes_GetRequestCompleted(GetRequestCompletedArgs args)
         {
-            XElement rt = XElement.Load(new StringReader(args.Data));
+            // Replies arrive on a worker thread, so they are handled on the window's dispatcher,
+            // after any list fill queued before them.
+            if (!Window.Dispatcher.CheckAccess())
+            {
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new GetRequest.GetRequestCompletedHandler(SeedTimes_GetRequestCompleted), args);
+                return;
+            }
 
-            // The skater id comes from the response XML rather than the request, so a reply whose
-            // id parses as 0 leaves its entry in bestTimesRequests.
-            uint skaterId = BestTimes.SkaterIdFromXML(rt);
+            // The skater id comes from the request, so a failed or unreadable reply still frees
+            // its entry in bestTimesRequests.
+            BestTimesRequest r = (BestTimesRequest)args.Request;
+            uint skaterId = r.Skater;
+            // A reply to a request sent before the seed period or the ISU flag changed is stale:
+            // its times are dropped and asked for again.
+            bool stale = r.StartDate != Competition.SeedStart || r.EndDate != Competition.SeedEnd || r.ISU != Competition.ISU;
             // A participant is looked up among the ladies first, then among the men; a skater
             // removed while the request was running is not found, and the reply is dropped.
             Participant p = Competition.Ladies[skaterId];
@@ -466,17 +485,20 @@ namespace ParticipantList
             {
                 p = Competition.Men[skaterId];
             }
-            if (p != null)
+            if (p != null && args.Error == null && !stale)
             {
                 // Track names in the seed times are resolved against the current Tracks list, so
                 // the times depend on how far the track list has loaded.
-                p.SeedTimes.FromXML(rt, Tracks);
+                p.SeedTimes.FromXML(XElement.Load(new StringReader(args.Data)), Tracks);
             }
 
             if (skaterId != 0)
             {
-                BestTimesRequest r;
                 bestTimesRequests.TryRemove(skaterId, out r);
+            }
+            if (p != null && stale)
+            {
+                GetSeedTimes(skaterId);
             }
 
             // When ids are queued, the status line is updated by the GetSeedTimes call for the

@@ -128,6 +128,10 @@ namespace ParticipantList
                             case Key.NumPad9:
                                 target += "9";
                                 break;
+                            // Shift, pressed for a capital, neither adds to nor ends the search.
+                            case Key.LeftShift:
+                            case Key.RightShift:
+                                return;
                             default:
                                 charFound = false;
                                 break;
@@ -153,10 +157,11 @@ namespace ParticipantList
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread, not the UI thread.
+        /// Runs on a thread-pool thread, so the prefix is cleared on the grid's UI thread.
         /// </summary>
         private static void timer_tick(object target) {
-            ((XamDataGridSearch)target).ClearTarget();
+            XamDataGridSearch search = (XamDataGridSearch)target;
+            search.grid.Dispatcher.BeginInvoke(new Action(search.ClearTarget));
         }
 
         private void ClearTarget() {
@@ -182,7 +187,8 @@ namespace ParticipantList
                 if ((record as DataRecord).IsFilteredOut != true) {
                     // Values are upper-cased while the prefix is not; the match relies on key
                     // names being upper case, e.g. "AB" against "ABBOTT".
-                    value = (record as DataRecord).Cells[sortColumn].Value.ToString().ToUpper();
+                    // An empty cell counts as an empty value.
+                    value = ((record as DataRecord).Cells[sortColumn].Value ?? "").ToString().ToUpper();
                     if (value.Length >= target.Length && value.Substring(0, target.Length).Equals(target)) {
                         // Selection is replaced so only the found row stays selected.
                         grid.SelectedItems.Records.Clear();

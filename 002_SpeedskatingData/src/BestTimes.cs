@@ -128,13 +128,14 @@ namespace Speedskating.Data
                     {
                         Distance dist = (Distance)b;
                         XElement elem;
+                        DateTime date;
 
                         this.results[dist].Time = result.Element("time").Value;
 
                         // A parseable "date" takes precedence over "printdate" and is reformatted
                         // for display.
-                        if ((elem = result.Element("date")) != null)
-                            this.results[dist].Date = Speedskating.FormatDate(DateTime.Parse(elem.Value), false);
+                        if ((elem = result.Element("date")) != null && DateTime.TryParse(elem.Value, out date))
+                            this.results[dist].Date = Speedskating.FormatDate(date, false);
                         else if ((elem = result.Element("printdate")) != null)
                             this.results[dist].Date = elem.Value;
 

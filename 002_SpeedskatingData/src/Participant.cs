@@ -20,8 +20,7 @@ namespace Speedskating.Data
         private string ageClass = "";
 
         /// <summary>
-        /// Properties are set one by one so each raises its change event; string setters call
-        /// Equals on the current field, so the initial values must stay non-null strings.
+        /// Properties are set one by one so each raises its change event.
         /// </summary>
         public Participant(uint skaterId, ushort raceNumber, string familyName, string givenName, string suffix, string country, DateTime? dateOfBirth, byte male, string ageClass)
         {
@@ -75,9 +74,9 @@ namespace Speedskating.Data
             get { return this.familyName; }
             set
             {
-                // A null value throws here, since Equals on a non-null string is called with it;
-                // the same holds for the other string setters.
-                if (!this.familyName.Equals(value))
+                // A null value, e.g. from a cleared editor, is compared like any other; the same
+                // holds for the other string setters.
+                if (!String.Equals(this.familyName, value))
                 {
                     this.familyName = value;
                     this.OnPropertyChanged("FamilyName");
@@ -91,7 +90,7 @@ namespace Speedskating.Data
             get { return this.givenName; }
             set
             {
-                if (!this.givenName.Equals(value))
+                if (!String.Equals(this.givenName, value))
                 {
                     this.givenName = value;
                     this.OnPropertyChanged("GivenName");
@@ -105,7 +104,7 @@ namespace Speedskating.Data
             get { return this.suffix; }
             set
             {
-                if (!this.suffix.Equals(value))
+                if (!String.Equals(this.suffix, value))
                 {
                     this.suffix = value;
                     this.OnPropertyChanged("Suffix");
@@ -141,7 +140,7 @@ namespace Speedskating.Data
             get { return this.country; }
             set
             {
-                if (!this.country.Equals(value))
+                if (!String.Equals(this.country, value))
                 {
                     this.country = value;
                     this.OnPropertyChanged("Country");
@@ -182,7 +181,7 @@ namespace Speedskating.Data
             get { return this.ageClass; }
             set
             {
-                if (!this.ageClass.Equals(value))
+                if (!String.Equals(this.ageClass, value))
                 {
                     this.ageClass = value;
                     this.OnPropertyChanged("AgeClass");
@@ -228,13 +227,13 @@ namespace Speedskating.Data
                 SkaterListEntry skater = skaters[this.SkaterId];
                 if (skater != null)
                 {
-                    if (!this.FamilyName.Equals(skater.FamilyName))
+                    if (!String.Equals(this.FamilyName, skater.FamilyName))
                         root.Add(new XElement("familyname", this.FamilyName));
-                    if (!this.GivenName.Equals(skater.GivenName))
+                    if (!String.Equals(this.GivenName, skater.GivenName))
                         root.Add(new XElement("givenname", this.GivenName));
-                    if (!this.Suffix.Equals(skater.Suffix))
+                    if (!String.Equals(this.Suffix, skater.Suffix))
                         root.Add(new XElement("suffix", this.Suffix));
-                    if (!this.Country.Equals(skater.Country))
+                    if (!String.Equals(this.Country, skater.Country))
                         root.Add(new XElement("country", this.Country));
                     // Gender is never written for register skaters, so on load it always comes
                     // from the register.

@@ -163,10 +163,9 @@ namespace Speedskating.Data
 
         public void Add(Participant p)
         {
-            this.participants.Add(p);
-            // Throws on a duplicate skater id after the list already holds p, leaving the views
-            // out of step.
+            // A duplicate skater id throws before the list changes, so the views stay in step.
             this.participantsById.Add(p.SkaterId, p);
+            this.participants.Add(p);
             try
             {
                 // Tries to keep the number p carries; a clash falls back to the next free one.

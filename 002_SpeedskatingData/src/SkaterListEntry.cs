@@ -52,7 +52,7 @@ namespace Speedskating.Data
             get { return this.familyName; }
             set
             {
-                if (!this.familyName.Equals(value))
+                if (!String.Equals(this.familyName, value))
                 {
                     this.familyName = value;
                     OnPropertyChanged("FamilyName");
@@ -66,7 +66,7 @@ namespace Speedskating.Data
             get { return this.givenName; }
             set
             {
-                if (!this.givenName.Equals(value))
+                if (!String.Equals(this.givenName, value))
                 {
                     this.givenName = value;
                     OnPropertyChanged("GivenName");
@@ -80,7 +80,7 @@ namespace Speedskating.Data
             get { return this.suffix; }
             set
             {
-                if (!this.suffix.Equals(value))
+                if (!String.Equals(this.suffix, value))
                 {
                     this.suffix = value;
                     OnPropertyChanged("Suffix");
@@ -94,7 +94,7 @@ namespace Speedskating.Data
             get { return this.country; }
             set
             {
-                if (!this.country.Equals(value))
+                if (!String.Equals(this.country, value))
                 {
                     this.country = value;
                     OnPropertyChanged("Country");
@@ -133,7 +133,7 @@ namespace Speedskating.Data
             get { return this.ageClass; }
             set
             {
-                if (!this.ageClass.Equals(value))
+                if (!String.Equals(this.ageClass, value))
                 {
                     this.ageClass = value;
                     OnPropertyChanged("AgeClass");

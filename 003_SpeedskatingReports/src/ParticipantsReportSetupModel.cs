@@ -63,10 +63,11 @@ namespace Speedskating.Reports
 
             // The file is opened (any old copy deleted) only after the user confirms a name;
             // cancel leaves everything untouched.
-            if (SelectFile("Participants", out filename, out fileFormat) && OpenFile(filename, out f))
+            if (SelectFile("Participants", out filename, out fileFormat))
             {
-                // Only Excel output is produced; a PDF choice writes nothing.
-                if (fileFormat == Format.Excel)
+                // Only Excel output is produced; a PDF choice writes nothing and leaves any old
+                // file in place.
+                if (fileFormat == Format.Excel && OpenFile(filename, out f))
                 {
                     XLS.ParticipantsReport report = new XLS.ParticipantsReport(f, info);
                     report.Generate();

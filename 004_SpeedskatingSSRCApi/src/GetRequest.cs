@@ -80,8 +80,7 @@ namespace Speedskating.SSRCApi
             this.Parameters = parameters;
             this.BufferSize = bufferSize;
             this.BufferRead = new byte[BufferSize];
-            // Data accumulates across reads and is never cleared, so a second Execute on the same
-            // object appends to the first reply.
+            // Data accumulates across reads; Execute clears it, so each call gets its own reply.
             this.RequestData = new StringBuilder(String.Empty);
             this.ReplyDecoder = Encoding.UTF8.GetDecoder();
         }
@@ -91,6 +90,10 @@ namespace Speedskating.SSRCApi
         /// </summary>
         public virtual void Execute()
         {
+            // Start a new reply
+            RequestData.Clear();
+            ReplyDecoder.Reset();
+
             // Create uri
             Uri uri = new Uri((Environment.GetEnvironmentVariable("SSRC_API_URL") ?? baseUrl) + ApiCall + (!Parameters.Equals("") ? "?" + Parameters : ""));
 
@@ -102,8 +105,8 @@ namespace Speedskating.SSRCApi
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. A WebException is swallowed, so on a failed request the
-        /// completed event is never raised.
+        /// Runs on a thread-pool thread. A WebException, for an error status or a failed request,
+        /// completes the request with that error.
         /// </summary>
         private static void WebResponseCallback(IAsyncResult ar)
         {
@@ -117,8 +120,11 @@ namespace Speedskating.SSRCApi
                 getRequest.ResponseStream = getRequest.Response.GetResponseStream();
                 getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
             }
-            catch (WebException)
+            catch (WebException e)
             {
+                if (e.Response != null)
+                    e.Response.Close();
+                getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs("", getRequest, e));
             }
         }
 
@@ -127,8 +133,20 @@ namespace Speedskating.SSRCApi
             // Get GetRequest
             GetRequest getRequest = (GetRequest)ar.AsyncState;
 
-            // Get bytes read
-            int bytesRead = getRequest.ResponseStream.EndRead(ar);
+            // Get bytes read; a connection lost while reading closes the reply and completes the
+            // request with that error
+            int bytesRead;
+            try
+            {
+                bytesRead = getRequest.ResponseStream.EndRead(ar);
+            }
+            catch (Exception e)
+            {
+                getRequest.ResponseStream.Close();
+                getRequest.Response.Close();
+                getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs("", getRequest, e));
+                return;
+            }
             // Buffer not empty
             if (bytesRead > 0)
             {
@@ -144,13 +162,11 @@ namespace Speedskating.SSRCApi
                 // End read
                 if (getRequest.RequestData.Length > 0)
                 {
-                    // An empty reply raises no event, so subscribers cannot tell empty from
-                    // failed.
-                    getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs(getRequest.RequestData.ToString()));
+                    // An empty reply raises no event.
+                    getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs(getRequest.RequestData.ToString(), getRequest));
                 }
 
-                // Streams are closed only once the end is reached; an exception in EndRead leaves
-                // them open.
+                // Streams are closed once the end is reached
                 getRequest.ResponseStream.Close();
                 getRequest.Response.Close();
             }

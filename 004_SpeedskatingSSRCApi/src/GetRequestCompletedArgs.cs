@@ -6,13 +6,25 @@ namespace Speedskating.SSRCApi
     public class GetRequestCompletedArgs
     {
         /// <summary>
-        /// Full reply text decoded as UTF-8; never empty when raised.
+        /// Full reply text decoded as UTF-8; empty only when the request failed.
         /// </summary>
         public string Data { get; private set; }
 
-        public GetRequestCompletedArgs(string data)
+        /// <summary>
+        /// The request that completed
+        /// </summary>
+        public GetRequest Request { get; private set; }
+
+        /// <summary>
+        /// Why the request failed, or null when it succeeded
+        /// </summary>
+        public System.Exception Error { get; private set; }
+
+        public GetRequestCompletedArgs(string data, GetRequest request, System.Exception error = null)
         {
             this.Data = data;
+            this.Request = request;
+            this.Error = error;
         }
     }
 }

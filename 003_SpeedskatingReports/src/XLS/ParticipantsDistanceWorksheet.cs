@@ -46,7 +46,7 @@ namespace Speedskating.Reports.XLS
             }
 
             // Apply AutoFilter to detail
-            XLSWorksheet.Cells[firstRows, 1, Row - 1, Columns["Time"].Position].AutoFilter = true;
+            XLSWorksheet.Cells[firstRows, 1, Row - 1, Columns["Competition"].Position].AutoFilter = true;
 
             Row += PageFooter(Row);
         }

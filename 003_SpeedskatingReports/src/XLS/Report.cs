@@ -25,13 +25,16 @@ namespace Speedskating.Reports.XLS
             // A null file means opening failed earlier, so generation silently does nothing.
             if (OutFile != null)
             {
-                Package = new ExcelPackage(OutFile);
-                Package.Workbook.Properties.Author = "ice-timing.example";
+                // The package is disposed after saving, or after a failure while writing.
+                using (Package = new ExcelPackage(OutFile))
+                {
+                    Package.Workbook.Properties.Author = "ice-timing.example";
 
-                WriteSpreadsheet();
-                // Saving happens only after all sheets are written, so the file appears complete
-                // or not at all.
-                Package.Save();
+                    WriteSpreadsheet();
+                    // Saving happens only after all sheets are written, so the file appears complete
+                    // or not at all.
+                    Package.Save();
+                }
             }
         }
 
