@@ -54,11 +54,9 @@ namespace Speedskating.Tests
         {
             GetRequestCompletedArgs completed = null;
             ManualResetEventSlim done = new ManualResetEventSlim();
-            GetRequest.GetRequestCompletedHandler handler = args => { completed = args; done.Set(); };
-            request.GetRequestCompleted += handler;
+            request.GetRequestCompleted += args => { completed = args; done.Set(); };
             request.Execute();
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no reply from the stand-in");
-            request.GetRequestCompleted -= handler;
             return completed;
         }
 
@@ -126,10 +124,8 @@ namespace Speedskating.Tests
                     NetworkStream stream = client.GetStream();
                     StreamReader reader = new StreamReader(stream);
                     while (reader.ReadLine() != "") { }
-                    byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\n\r\n9\r\n<skaters>\r\n");
-                    stream.Write(head, 0, head.Length);
-                    stream.Flush();
-                    Thread.Sleep(200);
+                    byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\n\r\n9\r\n<skaters>\r\n");
+                    stream.Write(reply, 0, reply.Length);
                 }
             });
             server.Start();

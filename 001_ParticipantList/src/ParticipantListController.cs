@@ -492,10 +492,7 @@ namespace ParticipantList
                 p.SeedTimes.FromXML(XElement.Load(new StringReader(args.Data)), Tracks);
             }
 
-            if (skaterId != 0)
-            {
-                bestTimesRequests.TryRemove(skaterId, out r);
-            }
+            bestTimesRequests.TryRemove(skaterId, out r);
             if (p != null && stale)
             {
                 GetSeedTimes(skaterId);

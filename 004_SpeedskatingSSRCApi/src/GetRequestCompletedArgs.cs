@@ -1,3 +1,5 @@
+using System;
+
 namespace Speedskating.SSRCApi
 {
     /// <summary>
@@ -18,9 +20,9 @@ namespace Speedskating.SSRCApi
         /// <summary>
         /// Why the request failed, or null when it succeeded
         /// </summary>
-        public System.Exception Error { get; private set; }
+        public Exception Error { get; private set; }
 
-        public GetRequestCompletedArgs(string data, GetRequest request, System.Exception error = null)
+        public GetRequestCompletedArgs(string data, GetRequest request, Exception error = null)
         {
             this.Data = data;
             this.Request = request;
