@@ -18,7 +18,7 @@ namespace Speedskating.Data
         public enum RulesType { Default, Masters };
         /// <summary>String versions of the rules types</summary>
         public static string[] RulesTypeString;
-        /// <summary>Maap RulesType to RuleTypeString</summary>
+        /// <summary>Map RulesType to RuleTypeString</summary>
         public static Dictionary<RulesType, string> RulesTypeDictionary;
 #pragma warning restore 1591
         /// <summary>

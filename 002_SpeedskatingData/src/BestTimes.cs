@@ -120,11 +120,10 @@ namespace Speedskating.Data
                 {
                     byte b;
 
-                    // Range 1..6 assumes the Distance enum numbers the six distances from 1.
                     // Out-of-range or non-numeric values are skipped silently; a missing distance
                     // element throws.
                     if (byte.TryParse(result.Element("distance").Value, out b) &&
-                        b >= 1 && b <= 6)
+                        b >= (byte)Distance.m500 && b <= (byte)Distance.m10000)
                     {
                         Distance dist = (Distance)b;
                         XElement elem;

@@ -95,8 +95,8 @@ namespace Speedskating.Data
             EndDate = DateTime.Now;
             // Default seeding period is the full season that starts July 1, ending June 30 of the
             // next year.
-            SeedStart = new DateTime((int)Speedskating.SeasonStart(StartDate), 7, 1);
-            SeedEnd = new DateTime((int)Speedskating.SeasonStart(StartDate) + 1, 6, 30);
+            SeedStart = new DateTime(Speedskating.SeasonStart(StartDate), 7, 1);
+            SeedEnd = new DateTime(Speedskating.SeasonStart(StartDate) + 1, 6, 30);
             ISU = false;
 
             // Participants get the current StartDate here; later StartDate changes are pushed to
@@ -146,8 +146,8 @@ namespace Speedskating.Data
             Location = "";
             StartDate = DateTime.Now;
             EndDate = DateTime.Now;
-            SeedStart = new DateTime((int)Speedskating.SeasonStart(StartDate), 7, 1);
-            SeedEnd = new DateTime((int)Speedskating.SeasonStart(StartDate) + 1, 6, 30);
+            SeedStart = new DateTime(Speedskating.SeasonStart(StartDate), 7, 1);
+            SeedEnd = new DateTime(Speedskating.SeasonStart(StartDate) + 1, 6, 30);
             ISU = false;
 
             NewSkaterId = NEW_SKATER_FLAG | 001;

@@ -147,7 +147,7 @@ namespace Speedskating.Data
                 XAttribute lastid;
                 // Always false, so every per-item event is suppressed and one Reset is raised
                 // after the loop.
-                bool firstRun = false;
+                bool notify = false;
 
                 if ((lastid = root.Attribute("lastid")) != null)
                 {
@@ -168,12 +168,12 @@ namespace Speedskating.Data
                     // An existing Id is merged in place, so entries not in the XML are kept, not
                     // removed.
                     if (this[country.Id] != null)
-                        Update(country, firstRun);
+                        Update(country, notify);
                     else
-                        Add(country, firstRun);
+                        Add(country, notify);
                 }
 
-                if (!firstRun)
+                if (!notify)
                     OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
         }

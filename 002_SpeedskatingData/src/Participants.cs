@@ -232,15 +232,15 @@ namespace Speedskating.Data
                 // Start is applied before entrants are added so their numbers are checked against
                 // it.
                 if ((elem = root.Element("start")) != null) this.RaceNumberStart = ushort.Parse(elem.Value);
-                foreach (XElement e in root.Elements("participant").Select(p => p))
+                foreach (XElement e in root.Elements("participant"))
                 {
                     try
                     {
-                        Participant p1 = new Participant(e, skaters, competition);
+                        Participant participant = new Participant(e, skaters, competition);
                         // The class is always recomputed on load, so Add will not keep a stored
                         // one.
-                        p1.AgeClass = this.AgeClass.ClassString(p1.DateOfBirth, p1.Male == 1, this.competitionDate);
-                        this.Add(p1);
+                        participant.AgeClass = this.AgeClass.ClassString(participant.DateOfBirth, participant.Male == 1, this.competitionDate);
+                        this.Add(participant);
                     }
                     catch (KeyNotFoundException) { continue; }
                 }

@@ -173,24 +173,24 @@ namespace Speedskating.Data
                 }
                 // Entries already present are updated, others added; loading merges into the
                 // register and does not replace it.
-                IEnumerable<XElement> skaters = root.Elements("skater").Select(s => s);
+                IEnumerable<XElement> skaters = root.Elements("skater");
                 // Per-item events are held back during the merge and replaced by one Reset at the
                 // end.
                 notify = false;
                 foreach (XElement skater in skaters)
                 {
-                    SkaterListEntry skater0 = new SkaterListEntry(skater);
-                    if (this[skater0.Id] != null)
+                    SkaterListEntry entry = new SkaterListEntry(skater);
+                    if (this[entry.Id] != null)
                     {
                         // Only a gender of exactly 1 counts as male here, while other places treat
                         // any non-zero value as male.
-                        skater0.AgeClass = this.AgeClass.ClassString(skater0.DateOfBirth, skater0.Male == 1, this.CompetitionDate);
-                        this.Update(skater0, notify);
+                        entry.AgeClass = this.AgeClass.ClassString(entry.DateOfBirth, entry.Male == 1, this.CompetitionDate);
+                        this.Update(entry, notify);
                     }
                     else
                     {
-                        skater0.AgeClass = this.AgeClass.ClassString(skater0.DateOfBirth, skater0.Male == 1, this.CompetitionDate);
-                        this.Add(skater0, notify);
+                        entry.AgeClass = this.AgeClass.ClassString(entry.DateOfBirth, entry.Male == 1, this.CompetitionDate);
+                        this.Add(entry, notify);
                     }
                 }
                 if (!notify)

@@ -143,9 +143,7 @@ namespace Speedskating.Data
 
         public XElement ToXML()
         {
-            XElement skater = null;
-
-            skater = new XElement( "skater",
+            XElement skater = new XElement( "skater",
                 new XElement( "id", this.Id ),
                 new XElement( "familyname", this.FamilyName ),
                 new XElement( "givenname", this.GivenName ),

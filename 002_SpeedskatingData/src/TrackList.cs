@@ -130,16 +130,16 @@ namespace Speedskating.Data
                 IEnumerable<XElement> xtracks =
                     from t in root.Elements( "track" )
                     select t;
-                Boolean batch = false;
+                Boolean notify = false;
                 foreach ( XElement el in xtracks )
                 {
                     TrackListEntry newData = new TrackListEntry( el );
                     if ( this[ newData.Id ] != null )
-                        Update( newData, batch );
+                        Update( newData, notify );
                     else
-                        Add( newData, batch );
+                        Add( newData, notify );
                 }
-                if ( !batch )
+                if ( !notify )
                     OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Reset ) );
             }
         }
