@@ -55,7 +55,7 @@ namespace Speedskating.Reports
 
         public override void Save()
         {
-            Speedskating.Reports.ParticipantsReportInfo info = new ParticipantsReportInfo(Competition, Config, ShowDoB, IndividualDistances);
+            ParticipantsReportInfo info = new ParticipantsReportInfo(Competition, Config, ShowDoB, IndividualDistances);
 
             string filename;
             Format fileFormat;

@@ -18,7 +18,7 @@ namespace Speedskating.Reports
                 return NoTime;
 
             // Chunk time into Min:Seconds.Decimal
-            uint res1 = 0, res2 = 0, res3 = 0;
+            uint hundredths = 0, seconds = 0, minutes = 0;
             int currentChunk = 0;
             string[] chunks = t.Split (new char [] { ':', '.', ',' });
 
@@ -39,9 +39,9 @@ namespace Speedskating.Reports
                         return NoTime;
 
                 // Convert string to int
-                res3 = UInt32.Parse (chunk3);
+                minutes = UInt32.Parse (chunk3);
                 // Minutes above 59 are rejected.
-                if (res3 > 59)
+                if (minutes > 59)
                     return NoTime;
 
                 currentChunk++;
@@ -64,25 +64,25 @@ namespace Speedskating.Reports
                 return NoTime;
 
             // Convert string to int
-            res2 = UInt32.Parse (chunk2);
+            seconds = UInt32.Parse (chunk2);
 
             // Validate and correct (not leading time section)
             if (currentChunk > 0)
             {
-                if (res2 > 59)
+                if (seconds > 59)
                     return NoTime;
             }
             else // (is leading time section)
             {
                 // If ss > 99 -> error
-                if (res2 > 99)
+                if (seconds > 99)
                     return NoTime;
 
                 // If ss >= 60 -> add (Minutes)
-                if (res2 >= 60)
+                if (seconds >= 60)
                 {
-                    res3++;
-                    res2 -= 60;
+                    minutes++;
+                    seconds -= 60;
                 }
             }
 
@@ -107,15 +107,15 @@ namespace Speedskating.Reports
                 chunk1 = chunk1.Substring (0, 2);
 
             // Convert chunk->int
-            res1 = UInt32.Parse (chunk1);
+            hundredths = UInt32.Parse (chunk1);
 
             // Every part is zero-padded to two digits, which makes the result sort correctly as
             // text.
-            return ((res3 <= 9 ? "0" + res3.ToString () : res3.ToString ()) +
+            return ((minutes <= 9 ? "0" + minutes.ToString () : minutes.ToString ()) +
                     ":" +
-                    (res2 <= 9 ? "0" + res2.ToString () : res2.ToString ()) +
+                    (seconds <= 9 ? "0" + seconds.ToString () : seconds.ToString ()) +
                     "." +
-                    (res1 <= 9 ? "0" + res1.ToString () : res1.ToString ()));
+                    (hundredths <= 9 ? "0" + hundredths.ToString () : hundredths.ToString ()));
         }
 
     }

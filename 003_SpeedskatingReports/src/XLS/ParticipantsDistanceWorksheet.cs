@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using OfficeOpenXml;
-using ColorString = System.Drawing.ColorTranslator;
 
 using Data = Speedskating.Data;
 using Reports = Speedskating.Reports;
@@ -36,7 +35,7 @@ namespace Speedskating.Reports.XLS
             Row += WriteHeader(Row);
 
             // Starts one row up so the filter range includes the column header row.
-            int firstRows = Row-1;
+            int firstRow = Row-1;
 
             // Sorting is by the formatted text, which works because of zero padding; "NT" sorts
             // after all digit times, so skaters without a time come last.
@@ -46,7 +45,7 @@ namespace Speedskating.Reports.XLS
             }
 
             // Apply AutoFilter to detail
-            XLSWorksheet.Cells[firstRows, 1, Row - 1, Columns["Competition"].Position].AutoFilter = true;
+            XLSWorksheet.Cells[firstRow, 1, Row - 1, Columns["Competition"].Position].AutoFilter = true;
 
             Row += PageFooter(Row);
         }
@@ -102,14 +101,14 @@ namespace Speedskating.Reports.XLS
  	        base.DefineColumns();
 
             int col = 1;
-            Columns.Add("Number", new ColumnDefinition(col++, 5));
-            Columns.Add("Name", new ColumnDefinition(col++, 40));
-            Columns.Add("Country", new ColumnDefinition(col++, 6));
-            Columns.Add("AgeClass", new ColumnDefinition(col++, 6));
-            Columns.Add("Time", new ColumnDefinition(col++, 10));
-            Columns.Add("Location", new ColumnDefinition(col++, 30));
-            Columns.Add("Date", new ColumnDefinition(col++, 20));
-            Columns.Add("Competition", new ColumnDefinition(col++, 30));
+            Columns.Add("Number", new ColumnDefinition(col++, OrdinalWidth));
+            Columns.Add("Name", new ColumnDefinition(col++, SkaterWidth));
+            Columns.Add("Country", new ColumnDefinition(col++, CountryWidth));
+            Columns.Add("AgeClass", new ColumnDefinition(col++, AgeClassWidth));
+            Columns.Add("Time", new ColumnDefinition(col++, TimeWidth));
+            Columns.Add("Location", new ColumnDefinition(col++, LocationWidth));
+            Columns.Add("Date", new ColumnDefinition(col++, DateWidth));
+            Columns.Add("Competition", new ColumnDefinition(col++, CompetitionWidth));
         }
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using OfficeOpenXml;
-using ColorString = System.Drawing.ColorTranslator;
 
 using Data = Speedskating.Data;
 using Reports = Speedskating.Reports;
@@ -45,7 +44,7 @@ namespace Speedskating.Reports.XLS
             base.Write();
             Row += WriteHeader(Row);
 
-            int firstRows = Row-1;
+            int firstRow = Row-1;
 
             foreach (Reports.ParticipantInfo p in Participants)
             {
@@ -53,7 +52,7 @@ namespace Speedskating.Reports.XLS
             }
 
             // Apply AutoFilter to detail
-            XLSWorksheet.Cells[firstRows, 1, Row - 1, LastColumn.Position].AutoFilter = true;
+            XLSWorksheet.Cells[firstRow, 1, Row - 1, LastColumn.Position].AutoFilter = true;
 
             Row += PageFooter(Row);
         }
@@ -116,14 +115,14 @@ namespace Speedskating.Reports.XLS
  	        base.DefineColumns();
 
             int col = 1;
-            Columns.Add("Number", new ColumnDefinition(col++, 5));
-            Columns.Add("Name", new ColumnDefinition(col++, 40));
-            Columns.Add("Country", new ColumnDefinition(col++, 6));
-            Columns.Add("AgeClass", new ColumnDefinition(col++, 6));
+            Columns.Add("Number", new ColumnDefinition(col++, OrdinalWidth));
+            Columns.Add("Name", new ColumnDefinition(col++, SkaterWidth));
+            Columns.Add("Country", new ColumnDefinition(col++, CountryWidth));
+            Columns.Add("AgeClass", new ColumnDefinition(col++, AgeClassWidth));
 
             // Hiding DoB shifts the distance columns one place left.
             if (ShowDoB)
-                Columns.Add("DoB", new ColumnDefinition(col++, 20));
+                Columns.Add("DoB", new ColumnDefinition(col++, DateWidth));
             else
                 Columns.Add("DoB", new ColumnDefinition());
             // If no distance is raced, DoB (or, when hidden, position 0) ends the range.
@@ -133,7 +132,7 @@ namespace Speedskating.Reports.XLS
             {
                 if (Distances[d])
                 {
-                    Columns.Add(Data.Speedskating.DistanceString[(int)d], new ColumnDefinition(col++, 10));
+                    Columns.Add(Data.Speedskating.DistanceString[(int)d], new ColumnDefinition(col++, DistanceWidth));
                     LastColumn = Columns[Data.Speedskating.DistanceString[(int)d]];
                 }
                 else

@@ -150,7 +150,7 @@ namespace Speedskating.Reports.XLS {
         protected void SetColumnWidth(ColumnDefinition column) {
             // Position 0 marks a column that is not in this sheet; EPPlus columns are 1-based, so
             // passing 0 to Column() would be invalid rather than a no-op.
-            if (column.Position != 0)
+            if (column.Position != ColumnDefinition.Hidden)
                 XLSWorksheet.Column(column.Position).Width = column.Width;
         }
 
@@ -241,7 +241,7 @@ namespace Speedskating.Reports.XLS {
         protected void WriteCell(int row, ColumnDefinition colDef, string value) {
             // A column with Position 0 is silently skipped, so subclasses can write every field
             // unconditionally and let the definitions decide which ones appear.
-            if (colDef.Position != 0)
+            if (colDef.Position != ColumnDefinition.Hidden)
                 WriteCell(row, colDef.Position, value);
         }
 
@@ -254,7 +254,7 @@ namespace Speedskating.Reports.XLS {
         protected void WriteCell(int row, ColumnDefinition colDef, uint value) {
             // Same skip rule as the string overload; the uint value is stored as a number, so
             // Excel can sort and sum it.
-            if (colDef.Position != 0)
+            if (colDef.Position != ColumnDefinition.Hidden)
                 WriteCell(row, colDef.Position, value);
         }
 
@@ -307,7 +307,7 @@ namespace Speedskating.Reports.XLS {
         protected void StyleCell(int row, ColumnDefinition colDef, CellStyle style) {
             // Styling follows the same Position 0 skip rule as writing, so a hidden column gets
             // neither value nor style.
-            if (colDef.Position != 0)
+            if (colDef.Position != ColumnDefinition.Hidden)
                 StyleCell(row, colDef.Position, style);
         }
 
