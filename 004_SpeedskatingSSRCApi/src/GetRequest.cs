@@ -56,15 +56,15 @@ namespace Speedskating.SSRCApi
         private Stream ResponseStream { get; set; }
 
         /// <summary>
-        /// Request data
+        /// Response data
         /// </summary>
-        private StringBuilder RequestData { get; set; }
+        private StringBuilder ResponseData { get; set; }
 
         /// <summary>
         /// UTF-8 decoder kept across reads, so a character split between two reads is decoded
         /// whole
         /// </summary>
-        private Decoder ReplyDecoder { get; set; }
+        private Decoder ResponseDecoder { get; set; }
         #endregion Properties
 
 
@@ -81,8 +81,8 @@ namespace Speedskating.SSRCApi
             this.BufferSize = bufferSize;
             this.BufferRead = new byte[BufferSize];
             // Data accumulates across reads; Execute clears it, so each call gets its own reply.
-            this.RequestData = new StringBuilder(String.Empty);
-            this.ReplyDecoder = Encoding.UTF8.GetDecoder();
+            this.ResponseData = new StringBuilder(String.Empty);
+            this.ResponseDecoder = Encoding.UTF8.GetDecoder();
         }
 
         /// <summary>
@@ -91,8 +91,8 @@ namespace Speedskating.SSRCApi
         public virtual void Execute()
         {
             // Start a new reply
-            RequestData.Clear();
-            ReplyDecoder.Reset();
+            ResponseData.Clear();
+            ResponseDecoder.Reset();
 
             // Create uri
             Uri uri = new Uri((Environment.GetEnvironmentVariable("SSRC_API_URL") ?? baseUrl) + ApiCall + (!Parameters.Equals("") ? "?" + Parameters : ""));
@@ -151,19 +151,19 @@ namespace Speedskating.SSRCApi
             if (bytesRead > 0)
             {
                 // Append to data
-                char[] chars = new char[getRequest.ReplyDecoder.GetCharCount(getRequest.BufferRead, 0, bytesRead)];
-                getRequest.ReplyDecoder.GetChars(getRequest.BufferRead, 0, bytesRead, chars, 0);
-                getRequest.RequestData.Append(chars);
+                char[] chars = new char[getRequest.ResponseDecoder.GetCharCount(getRequest.BufferRead, 0, bytesRead)];
+                getRequest.ResponseDecoder.GetChars(getRequest.BufferRead, 0, bytesRead, chars, 0);
+                getRequest.ResponseData.Append(chars);
                 // Continue reading
                 getRequest.ResponseStream.BeginRead(getRequest.BufferRead, 0, getRequest.BufferSize, new AsyncCallback(ReadCallback), getRequest);
             }
             else
             {
                 // End read
-                if (getRequest.RequestData.Length > 0)
+                if (getRequest.ResponseData.Length > 0)
                 {
                     // An empty reply raises no event.
-                    getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs(getRequest.RequestData.ToString(), getRequest));
+                    getRequest.OnGetRequestCompleted(new GetRequestCompletedArgs(getRequest.ResponseData.ToString(), getRequest));
                 }
 
                 // Streams are closed once the end is reached
