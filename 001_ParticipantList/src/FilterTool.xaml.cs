@@ -256,7 +256,6 @@ namespace ParticipantList
 
         static private object CoerceDataGridField(DependencyObject sender, object value)
         {
-            FilterTool s = (FilterTool)sender;
             string input = (string)value;
 
             if (input == null || input.Trim().Equals(""))
@@ -341,7 +340,7 @@ namespace ParticipantList
         private void filterItem_CheckChanged(object sender, RoutedEventArgs e)
         {
             MenuItem menuItem = (MenuItem)sender;
-            FilterToolItem ftItem = (FilterToolItem)this.itemMap[menuItem];
+            FilterToolItem ftItem = this.itemMap[menuItem];
 
             if (menuItem.IsChecked)
             {

@@ -146,7 +146,6 @@ namespace ParticipantList
         if (record is DataRecord)
         {
           Participant p = (Participant)((DataRecord)record).DataItem;
-          Participant originalP = new Participant(p);
           bool? result = EditParticipant(p, participants);
 
           if (result == true)

@@ -329,8 +329,8 @@ namespace ParticipantList
                 NewCompetition();
                 using (FileStream inputFile = File.OpenRead(loadFilePath))
                 {
-                    XElement rt = XElement.Load(inputFile);
-                    Competition.FromXML(rt);
+                    XElement root = XElement.Load(inputFile);
+                    Competition.FromXML(root);
                 }
 
                 FilePath = loadFilePath;
@@ -360,11 +360,11 @@ namespace ParticipantList
             // A failed request leaves the list as it is.
             if (args.Error == null)
             {
-                XElement rt = XElement.Load(new StringReader(args.Data));
+                XElement root = XElement.Load(new StringReader(args.Data));
                 // Completion handlers may run off the UI thread, so the list is filled in on the
                 // window's dispatcher at Background priority. The request field is cleared at once,
                 // before the list is actually updated.
-                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Tracks.FromXML), rt);
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Tracks.FromXML), root);
             }
             UpdateTracksRequest = null;
         }
@@ -386,8 +386,8 @@ namespace ParticipantList
         {
             if (args.Error == null)
             {
-                XElement rt = XElement.Load(new StringReader(args.Data));
-                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Countries.FromXML), rt);
+                XElement root = XElement.Load(new StringReader(args.Data));
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Countries.FromXML), root);
             }
             UpdateCountriesRequest = null;
         }
@@ -411,10 +411,10 @@ namespace ParticipantList
             SkaterStatus = null;
             if (args.Error == null)
             {
-                XElement rt = XElement.Load(new StringReader(args.Data));
+                XElement root = XElement.Load(new StringReader(args.Data));
                 // IsSkaterListLoaded becomes true when the reply arrives, which can be before
                 // Skaters.FromXML has run on the dispatcher.
-                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Skaters.FromXML), rt);
+                Window.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new FromXMLDelegate(Skaters.FromXML), root);
                 IsSkaterListLoaded = true;
             }
             UpdateSkatersRequest = null;
@@ -602,26 +602,22 @@ namespace ParticipantList
                 return true;
             }
 
-            DateTime d = StartDate;
-            if (System.DateTime.Compare(d, c.StartDate) != 0)
+            if (DateTime.Compare(StartDate, c.StartDate) != 0)
             {
                 return true;
             }
 
-            d = EndDate;
-            if (System.DateTime.Compare(d, c.EndDate) != 0)
+            if (DateTime.Compare(EndDate, c.EndDate) != 0)
             {
                 return true;
             }
 
-            d = SeedStart;
-            if (System.DateTime.Compare(d, c.SeedStart) != 0)
+            if (DateTime.Compare(SeedStart, c.SeedStart) != 0)
             {
                 return true;
             }
 
-            d = SeedEnd;
-            if (System.DateTime.Compare(d, c.SeedEnd) != 0)
+            if (DateTime.Compare(SeedEnd, c.SeedEnd) != 0)
             {
                 return true;
             }
@@ -640,13 +636,13 @@ namespace ParticipantList
                 return true;
             }
 
-            foreach (Speedskating.Data.Speedskating.Distance e in Enum.GetValues(typeof(Speedskating.Data.Speedskating.Distance)))
+            foreach (Speedskating.Data.Speedskating.Distance d in Enum.GetValues(typeof(Speedskating.Data.Speedskating.Distance)))
             {
-                if (LadiesDistances[e] != c.LadiesDistances[e])
+                if (LadiesDistances[d] != c.LadiesDistances[d])
                 {
                     return true;
                 }
-                if (MensDistances[e] != c.MensDistances[e])
+                if (MensDistances[d] != c.MensDistances[d])
                 {
                     return true;
                 }

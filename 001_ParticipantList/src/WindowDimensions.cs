@@ -53,18 +53,18 @@ namespace ParticipantList
         /// new area first, so the next call returns false until the screen changes again.
         /// </summary>
         public static Boolean ScreenAreaChanged() {
-            WindowDimensions config_scrn = GetScreenArea();
-            WindowDimensions settings_scrn = new WindowDimensions(
+            WindowDimensions screenArea = GetScreenArea();
+            WindowDimensions storedScreenArea = new WindowDimensions(
                 Properties.Settings.Default.ScreenLeft,
                 Properties.Settings.Default.ScreenTop,
                 Properties.Settings.Default.ScreenWidth,
                 Properties.Settings.Default.ScreenHeight);
 
-            if (!config_scrn.Equals(settings_scrn)) {
-                Properties.Settings.Default.ScreenLeft = config_scrn.Left;
-                Properties.Settings.Default.ScreenTop = config_scrn.Top;
-                Properties.Settings.Default.ScreenWidth = config_scrn.Width;
-                Properties.Settings.Default.ScreenHeight = config_scrn.Height;
+            if (!screenArea.Equals(storedScreenArea)) {
+                Properties.Settings.Default.ScreenLeft = screenArea.Left;
+                Properties.Settings.Default.ScreenTop = screenArea.Top;
+                Properties.Settings.Default.ScreenWidth = screenArea.Width;
+                Properties.Settings.Default.ScreenHeight = screenArea.Height;
                 Properties.Settings.Default.Save();
                 return true;
             }

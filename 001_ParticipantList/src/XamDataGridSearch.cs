@@ -159,8 +159,8 @@ namespace ParticipantList
         /// <summary>
         /// Runs on a thread-pool thread, so the prefix is cleared on the grid's UI thread.
         /// </summary>
-        private static void timer_tick(object target) {
-            XamDataGridSearch search = (XamDataGridSearch)target;
+        private static void timer_tick(object state) {
+            XamDataGridSearch search = (XamDataGridSearch)state;
             search.grid.Dispatcher.BeginInvoke(new Action(search.ClearTarget));
         }
 
